@@ -1,0 +1,9 @@
+namespace ClipGenPro.Video;
+
+public enum ClipJobStatus
+{
+    Pending,
+    Exporting,
+    Completed,
+    Failed
+}

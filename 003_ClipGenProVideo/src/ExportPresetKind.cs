@@ -1,0 +1,8 @@
+namespace ClipGenPro.Video;
+
+public enum ExportPresetKind
+{
+    Compatibility,
+    Fast,
+    Quality
+}

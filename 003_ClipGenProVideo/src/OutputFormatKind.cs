@@ -1,0 +1,10 @@
+namespace ClipGenPro.Video;
+
+public enum OutputFormatKind
+{
+    Original,
+    VerticalShortCenter,
+    VerticalShortTop,
+    VerticalShortBottom,
+    VerticalShortSafeBlur
+}
