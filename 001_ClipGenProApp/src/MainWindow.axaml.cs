@@ -74,7 +74,7 @@ public partial class MainWindow : Window
 
         Border Tile(Control child) => new Border
         {
-            Background = Solid(0x02061766),
+            Background = Solid(0x66020617),
             BorderBrush = line,
             BorderThickness = new Thickness(1),
             CornerRadius = new CornerRadius(12),
@@ -84,7 +84,7 @@ public partial class MainWindow : Window
 
         Border Pill(string name, string text) => new Border
         {
-            Background = Solid(0x020617AA),
+            Background = Solid(0xAA020617),
             CornerRadius = new CornerRadius(999),
             Padding = new Thickness(8, 4),
             Child = Named(name, new TextBlock { Text = text, FontSize = 11 })
@@ -285,11 +285,11 @@ public partial class MainWindow : Window
                 },
                 new Border
                 {
-                    BorderBrush = Solid(0x22D3EE66),
+                    BorderBrush = Solid(0x6622D3EE),
                     BorderThickness = new Thickness(1),
                     CornerRadius = new CornerRadius(14),
                     Padding = new Thickness(14),
-                    Background = Solid(0x22D3EE11),
+                    Background = Solid(0x1122D3EE),
                     Child = new Grid
                     {
                         ColumnDefinitions = new ColumnDefinitions("*,Auto"),
@@ -681,7 +681,7 @@ public partial class MainWindow : Window
                                 Cell(new Border
                                 {
                                     Background = Solid(0xFF0B172A),
-                                    BorderBrush = Solid(0x1D6A7B66),
+                                    BorderBrush = Solid(0x661D6A7B),
                                     BorderThickness = new Thickness(1),
                                     CornerRadius = new CornerRadius(999),
                                     Height = 22,
@@ -694,7 +694,7 @@ public partial class MainWindow : Window
                                             {
                                                 HorizontalAlignment = HorizontalAlignment.Left,
                                                 Width = 80,
-                                                Background = Solid(0x22D3EE99),
+                                                Background = Solid(0x9922D3EE),
                                                 CornerRadius = new CornerRadius(999)
                                             })
                                         }

@@ -118,6 +118,7 @@ public sealed class FfmpegHardwareDetector
             };
 
             process.Start();
+            using var killOnCancel = cancellationToken.Register(() => process.Kill());
             // Both streams are drained before waiting; otherwise a full pipe buffer could block
             // FFmpeg and the wait would never end.
             var stdoutTask = process.StandardOutput.ReadToEndAsync(cancellationToken);

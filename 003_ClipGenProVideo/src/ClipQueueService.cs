@@ -70,7 +70,7 @@ public sealed class ClipQueueService
                     ? current.MarkCompleted(outputPath)
                     : current.MarkFailed($"FFmpeg falhou com código {exitCode}."));
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is not OperationCanceledException)
             {
                 exported.Add(current.MarkFailed(ex.Message));
             }

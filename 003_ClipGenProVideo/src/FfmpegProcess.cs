@@ -21,6 +21,7 @@ internal static class FfmpegProcess
         };
 
         using var process = Process.Start(startInfo)!;
+        using var killOnCancel = cancellationToken.Register(() => process.Kill());
         // Both streams are drained while waiting, so a full pipe cannot block the tool.
         var output = process.StandardOutput.ReadToEndAsync(cancellationToken);
         var error = process.StandardError.ReadToEndAsync(cancellationToken);

@@ -2,6 +2,7 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
+using Avalonia.Media;
 using ClipGenPro.App;
 
 namespace ClipGenPro.Tests;
@@ -100,6 +101,8 @@ public class WindowTests
         Click(window, "+1s ▶");
         Click(window, "Duração +1s");
         Assert.Equal("início: 00:06 • duração: 00:31", Text(window, "TimelineSummaryText"));
+        var clipBar = window.FindControl<Border>("TimelineClipBar")!;
+        Assert.Equal(Color.FromArgb(0x99, 0x22, 0xD3, 0xEE), ((ISolidColorBrush)clipBar.Background!).Color);
         Click(window, "Aplicar agora");
 
         Assert.StartsWith("Novo corte\n00:06 → 00:37", (string)Queue(window)[0].Content!);
