@@ -1,5 +1,3 @@
-using ClipGenPro.Core;
-
 namespace ClipGenPro.Hardware;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Text;
 using ClipGenPro.Core;
 
 namespace ClipGenPro.Hardware;
@@ -85,11 +84,11 @@ public sealed class FfmpegHardwareDetector
         }
     }
 
-    private readonly ClipGenPro.Core.FfmpegToolLocator _toolLocator;
+    private readonly FfmpegToolLocator _toolLocator;
 
-    public FfmpegHardwareDetector(ClipGenPro.Core.FfmpegToolLocator? toolLocator = null)
+    public FfmpegHardwareDetector(FfmpegToolLocator? toolLocator = null)
     {
-        _toolLocator = toolLocator ?? new ClipGenPro.Core.FfmpegToolLocator();
+        _toolLocator = toolLocator ?? new FfmpegToolLocator();
     }
 
     /// <summary>

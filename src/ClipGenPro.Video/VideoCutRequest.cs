@@ -14,5 +14,5 @@ public sealed record VideoCutRequest(
     /// <summary>
     /// A null format means vertical safe blur, not Original, and a null preset means Compatibility.
     /// </summary>
-    public OutputFormat EffectiveOutputFormat => OutputFormat ?? ClipGenPro.Video.OutputFormat.VerticalShortSafeBlur;
+    public OutputFormat EffectiveOutputFormat => OutputFormat ?? OutputFormat.VerticalShortSafeBlur;
 }
