@@ -417,7 +417,7 @@ public partial class MainWindow : Window
                         Named("OutputText", new TextBlock { Text = "—", TextWrapping = TextWrapping.Wrap })
                     }
                 }),
-                Action("Exportar fila atual", OnGenerateTestCutClick, primary: true),
+                Action("Exportar fila atual", OnExportQueueClick, primary: true),
                 new TextBlock
                 {
                     Text = "Agora o fluxo já usa a fila manual: adicionar clips → selecionar vídeo → exportar todos em vertical.",

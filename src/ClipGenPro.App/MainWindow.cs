@@ -150,7 +150,7 @@ public partial class MainWindow
 
     // Export
 
-    private async void OnGenerateTestCutClick(object? sender, RoutedEventArgs e) => await ExportQueueAsync();
+    private async void OnExportQueueClick(object? sender, RoutedEventArgs e) => await ExportQueueAsync();
 
     public async Task ExportQueueAsync()
     {
